@@ -12,5 +12,21 @@ namespace ralledex.stubs
 
 		[DllImport("ralledex", CallingConvention=CallingConvention.Cdecl, CharSet=CharSet.Ansi)]
 		public static extern IntPtr ralledexFileSystem_ListDirectory(string directory);
+
+		[DllImport("fnvreduce", CallingConvention=CallingConvention.Cdecl)]
+		public static extern void fnvreduceFrameInfo_Set(IntPtr fi, DateTime time, UInt64 frame, byte preset);
+
+		[DllImport("fnvreduce", CallingConvention=CallingConvention.Cdecl)]
+		public static extern void fnvreduceFrameInfo_AddEntry(IntPtr fi,
+			[MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef=typeof(UTF8Marshaler))] string name,
+			[MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef=typeof(UTF8Marshaler))] string value,
+			[MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef=typeof(UTF8Marshaler))] string unit,
+			[MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef=typeof(UTF8Marshaler))] string type);
+
+		[DllImport("fnvreduce", CallingConvention=CallingConvention.Cdecl)]
+		[return: MarshalAs(UnmanagedType.I1)]
+		public static extern bool fnvreduceSourceInfo_Set(HandleRef si,
+			[MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef=typeof(UTF8Marshaler))] string name, byte slot,
+			[MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef=typeof(UTF8Marshaler))] string value);
 	}
 }
