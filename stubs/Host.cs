@@ -28,5 +28,8 @@ namespace ralledex.stubs
 		public static extern bool fnvreduceSourceInfo_Set(HandleRef si,
 			[MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef=typeof(UTF8Marshaler))] string name, byte slot,
 			[MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef=typeof(UTF8Marshaler))] string value);
+
+		[DllImport("fnvreduce", CallingConvention=CallingConvention.Cdecl)]
+		public static extern void fnvreduceRoiList_Reduce(HandleRef list, int width, int height, double[] data);
 	}
 }

@@ -3,10 +3,13 @@
 // exports marked "host part" are not called by the library; the tests and the example call them to
 // play the host.
 #include "stub.h"
+#include <algorithm>
 #include <cerrno>
 #include <cmath>
 #include <cstdio>
+#include <fstream>
 #include <limits>
+#include <sstream>
 #include <vector>
 
 struct Rect { int32_t left, top, right, bottom; };
@@ -56,6 +59,139 @@ struct SourceInfo : Counted
 {
 	SOURCE_FIELDS(DECLARE_FIELD)
 	struct Preset { PRESET_FIELDS(DECLARE_FIELD) } presets[8];
+};
+
+struct Point { int32_t x, y; };
+struct PointF { double x, y; };
+struct RectF { double top, left, bottom, right; };
+
+// the region types this stand-in draws, numbered as ralledex.reduce.RoiType
+enum RoiType { RoiRect, RoiEllipse, RoiLine, RoiCursor, RoiTypeCount };
+static const char* const roiTypeNames[RoiTypeCount] = { "Rect", "Ellipse", "Line", "Cursor" };
+
+struct Roi : Counted
+{
+	int32_t type = RoiRect;
+	std::string name;
+	// Rect and Ellipse: top, left, bottom, right; Line: x1, y1, x2, y2; Cursor: x, y, x, y
+	double g[4] = {};
+	double emissivity = 1, distance = 0;
+	bool useEmissivity = false, useDistance = false;
+	// the size of the last reduced frame, and what the reduction gave
+	int32_t frameWidth = 0, frameHeight = 0;
+	struct Stats
+	{
+		uint32_t numPixels = 0;
+		double sum = 0, mean = 0, standardDeviation = 0, minValue = 0, maxValue = 0, centerValue = 0;
+		Point minPosition = {}, maxPosition = {};
+	} stats;
+
+	// the extent: left, top, right, bottom
+	void bounds(double& x0, double& y0, double& x1, double& y1) const
+	{
+		bool xy = type == RoiLine || type == RoiCursor;
+		x0 = std::min(g[xy ? 0 : 1], g[xy ? 2 : 3]);
+		x1 = std::max(g[xy ? 0 : 1], g[xy ? 2 : 3]);
+		y0 = std::min(g[xy ? 1 : 0], g[xy ? 3 : 2]);
+		y1 = std::max(g[xy ? 1 : 0], g[xy ? 3 : 2]);
+	}
+
+	PointF center() const
+	{
+		double x0, y0, x1, y1;
+		bounds(x0, y0, x1, y1);
+		return { (x0 + x1) / 2, (y0 + y1) / 2 };
+	}
+
+	// whether pixel (x, y), the unit square from (x, y) to (x + 1, y + 1), belongs to the region
+	bool holds(int x, int y) const
+	{
+		double x0, y0, x1, y1;
+		bounds(x0, y0, x1, y1);
+		double cx = x + 0.5, cy = y + 0.5;
+		switch (type) {
+		case RoiRect:
+			return cx >= x0 && cx <= x1 && cy >= y0 && cy <= y1;
+		case RoiEllipse: {
+			double rx = (x1 - x0) / 2, ry = (y1 - y0) / 2;
+			if (rx <= 0 || ry <= 0)
+				return false;
+			double dx = (cx - x0 - rx) / rx, dy = (cy - y0 - ry) / ry;
+			return dx * dx + dy * dy <= 1;
+		}
+		case RoiLine: {
+			if ((x == floor(g[0]) && y == floor(g[1])) || (x == floor(g[2]) && y == floor(g[3])))
+				return true;
+			// the part of the segment inside the open square, by its parameter t in [0, 1]
+			double t0 = 0, t1 = 1;
+			return clip(g[0], g[2] - g[0], x, t0, t1) && clip(g[1], g[3] - g[1], y, t0, t1) && t0 < t1;
+		}
+		default:
+			return x == floor(g[0]) && y == floor(g[1]);
+		}
+	}
+
+	// narrows [t0, t1] to where start + t * delta lies strictly between lo and lo + 1
+	static bool clip(double start, double delta, double lo, double& t0, double& t1)
+	{
+		if (delta == 0)
+			return start > lo && start < lo + 1;
+		double ta = (lo - start) / delta, tb = (lo + 1 - start) / delta;
+		t0 = std::max(t0, std::min(ta, tb));
+		t1 = std::min(t1, std::max(ta, tb));
+		return true;
+	}
+
+	// the size of an export: the last reduced frame, else the region's extent from the origin
+	void exportSize(int& width, int& height) const
+	{
+		double x0, y0, x1, y1;
+		bounds(x0, y0, x1, y1);
+		width = frameWidth > 0 ? frameWidth : (int)std::max(0.0, ceil(x1));
+		height = frameWidth > 0 ? frameHeight : (int)std::max(0.0, ceil(y1));
+	}
+
+	// the statistics of one frame (row-major) over the region's pixels inside it
+	void reduce(int32_t width, int32_t height, const double* data)
+	{
+		double x0, y0, x1, y1;
+		bounds(x0, y0, x1, y1);
+		frameWidth = width;
+		frameHeight = height;
+		Stats s;
+		std::vector<double> values;
+		for (int y = (int)std::max(0.0, floor(y0)); y <= std::min(height - 1.0, floor(y1)); y++)
+			for (int x = (int)std::max(0.0, floor(x0)); x <= std::min(width - 1.0, floor(x1)); x++) {
+				if (!holds(x, y))
+					continue;
+				double v = data[y * width + x];
+				if (values.empty() || v < s.minValue)
+					s.minValue = v, s.minPosition = { x, y };
+				if (values.empty() || v > s.maxValue)
+					s.maxValue = v, s.maxPosition = { x, y };
+				values.push_back(v);
+				s.sum += v;
+			}
+		if (!values.empty()) {
+			s.numPixels = (uint32_t)values.size();
+			s.mean = s.sum / s.numPixels;
+			double squares = 0;
+			for (double v : values)
+				squares += (v - s.mean) * (v - s.mean);
+			s.standardDeviation = sqrt(squares / s.numPixels);
+			PointF c = center();
+			if (c.x >= 0 && c.x < width && c.y >= 0 && c.y < height)
+				s.centerValue = data[(int)c.y * width + (int)c.x];
+		}
+		stats = s;
+	}
+};
+
+struct RoiList : Counted
+{
+	std::vector<Roi*> rois;
+	uint32_t added = 0;
+	~RoiList() { for (Roi* r : rois) release(r); }
 };
 
 struct ReduceObjects : Counted
@@ -126,6 +262,41 @@ template <class T> static bool assign(const char* text, T& field)
 {
 	T value;
 	return parse(text, value) && (field = value, true);
+}
+
+// a region with its geometry, appended to the list and named from its type and the count of adds
+static Roi* addRoi(RoiList* list, int32_t type, double a, double b, double c, double d)
+{
+	Roi* r = new Roi();
+	r->type = type;
+	r->g[0] = a, r->g[1] = b, r->g[2] = c, r->g[3] = d;
+	r->name = std::string(roiTypeNames[type]) + " " + std::to_string(++list->added);
+	list->rois.push_back(r);
+	return Counted::retain(r);
+}
+
+// one line of a region list file: type, geometry, emissivity, distance, the use flags, the name
+static Roi* parseRoi(const std::string& line)
+{
+	std::istringstream in(line);
+	std::string typeName;
+	Roi* r = new Roi();
+	in >> typeName >> r->g[0] >> r->g[1] >> r->g[2] >> r->g[3] >> r->emissivity >> r->distance >> r->useEmissivity >> r->useDistance;
+	r->type = (int32_t)(std::find(roiTypeNames, roiTypeNames + RoiTypeCount, typeName) - roiTypeNames);
+	if (!in || r->type == RoiTypeCount || in.get() != ' ') {
+		delete r;
+		return nullptr;
+	}
+	std::getline(in, r->name);
+	return r;
+}
+
+static std::string xmlEscaped(const std::string& text)
+{
+	std::string out;
+	for (char c : text)
+		out += c == '&' ? "&amp;" : c == '<' ? "&lt;" : c == '>' ? "&gt;" : c == '"' ? "&quot;" : std::string(1, c);
+	return out;
 }
 
 template <class T> static T result(const T& v) { return v; }
@@ -224,6 +395,147 @@ bool fnvreduceSourceInfo_Set(SourceInfo* si, const char* name, uint8_t slot, con
 	SOURCE_FIELDS(SET_SOURCE_FIELD)
 	PRESET_FIELDS(SET_PRESET_FIELD)
 	return false;
+}
+
+RoiList* fnvreduceRoiList_Alloc() { return new RoiList(); }
+void fnvreduceRoiList_Free(RoiList* list) { Counted::release(list); }
+uint32_t fnvreduceRoiList_size(RoiList* list) { return (uint32_t)list->rois.size(); }
+
+Roi* fnvreduceRoiList_at(RoiList* list, uint32_t pos)
+{
+	return pos < list->rois.size() ? Counted::retain(list->rois[pos]) : nullptr;
+}
+
+void fnvreduceRoiList_Remove(RoiList* list, Roi* roi)
+{
+	auto it = std::find(list->rois.begin(), list->rois.end(), roi);
+	if (it != list->rois.end()) {
+		list->rois.erase(it);
+		Counted::release(roi);
+	}
+}
+
+void fnvreduceRoiList_RemoveAll(RoiList* list)
+{
+	for (Roi* r : list->rois)
+		Counted::release(r);
+	list->rois.clear();
+}
+
+Roi* fnvreduceRoiList_AddCursor(RoiList* list, PointF pt) { return addRoi(list, RoiCursor, pt.x, pt.y, pt.x, pt.y); }
+Roi* fnvreduceRoiList_AddRect(RoiList* list, RectF r) { return addRoi(list, RoiRect, r.top, r.left, r.bottom, r.right); }
+Roi* fnvreduceRoiList_AddLine(RoiList* list, PointF start, PointF end) { return addRoi(list, RoiLine, start.x, start.y, end.x, end.y); }
+Roi* fnvreduceRoiList_AddEllipse(RoiList* list, RectF r) { return addRoi(list, RoiEllipse, r.top, r.left, r.bottom, r.right); }
+
+bool fnvreduceRoiList_Save(RoiList* list, const char* fname)
+{
+	FILE* f = fopen(fname, "w");
+	if (!f)
+		return false;
+	for (Roi* r : list->rois)
+		fprintf(f, "%s %.17g %.17g %.17g %.17g %.17g %.17g %d %d %s\n", roiTypeNames[r->type], r->g[0], r->g[1], r->g[2], r->g[3],
+			r->emissivity, r->distance, r->useEmissivity, r->useDistance, r->name.c_str());
+	return fclose(f) == 0;
+}
+
+bool fnvreduceRoiList_Load(RoiList* list, const char* fname)
+{
+	std::ifstream in(fname);
+	if (!in)
+		return false;
+	RoiList loaded;
+	for (std::string line; std::getline(in, line);) {
+		if (line.empty())
+			continue;
+		Roi* r = parseRoi(line);
+		if (!r)
+			return false;
+		loaded.rois.push_back(r);
+	}
+	std::swap(list->rois, loaded.rois);
+	return true;
+}
+
+// host part: reduces one frame (width by height doubles, row-major) over every region of the list
+void fnvreduceRoiList_Reduce(RoiList* list, int32_t width, int32_t height, const double* data)
+{
+	for (Roi* r : list->rois)
+		r->reduce(width, height, data);
+}
+
+void fnvreduceRoi_Free(Roi* r) { Counted::release(r); }
+char* fnvreduceRoi_name(Roi* r) { return copyString(r->name); }
+int32_t fnvreduceRoi_type(Roi* r) { return r->type; }
+double fnvreduceRoi_emissivity(Roi* r) { return r->emissivity; }
+void fnvreduceRoi_setEmissivity(Roi* r, double value) { r->emissivity = value; }
+double fnvreduceRoi_distance(Roi* r) { return r->distance; }
+void fnvreduceRoi_setDistance(Roi* r, double value) { r->distance = value; }
+bool fnvreduceRoi_useEmissivity(Roi* r) { return r->useEmissivity; }
+void fnvreduceRoi_setUseEmissivity(Roi* r, bool value) { r->useEmissivity = value; }
+bool fnvreduceRoi_useDistance(Roi* r) { return r->useDistance; }
+void fnvreduceRoi_setUseDistance(Roi* r, bool value) { r->useDistance = value; }
+double fnvreduceRoi_mean(Roi* r) { return r->stats.mean; }
+double fnvreduceRoi_sum(Roi* r) { return r->stats.sum; }
+double fnvreduceRoi_standardDeviation(Roi* r) { return r->stats.standardDeviation; }
+double fnvreduceRoi_minValue(Roi* r) { return r->stats.minValue; }
+double fnvreduceRoi_maxValue(Roi* r) { return r->stats.maxValue; }
+uint32_t fnvreduceRoi_numPixels(Roi* r) { return r->stats.numPixels; }
+Point fnvreduceRoi_minPosition(Roi* r) { return r->stats.minPosition; }
+Point fnvreduceRoi_maxPosition(Roi* r) { return r->stats.maxPosition; }
+double fnvreduceRoi_centerValue(Roi* r) { return r->stats.centerValue; }
+PointF fnvreduceRoi_centerPosition(Roi* r) { return r->center(); }
+double fnvreduceRoi_pixelArea(Roi* r) { return r->stats.numPixels; }
+bool fnvreduceRoi_areaValid(Roi* r) { return r->type == RoiRect || r->type == RoiEllipse; }
+bool fnvreduceRoi_lengthValid(Roi* r) { return r->type == RoiLine; }
+
+double fnvreduceRoi_area(Roi* r)
+{
+	double x0, y0, x1, y1;
+	r->bounds(x0, y0, x1, y1);
+	return r->type == RoiRect ? (x1 - x0) * (y1 - y0) : r->type == RoiEllipse ? M_PI / 4 * (x1 - x0) * (y1 - y0) : 0;
+}
+
+double fnvreduceRoi_length(Roi* r)
+{
+	return r->type == RoiLine ? hypot(r->g[2] - r->g[0], r->g[3] - r->g[1]) : 0;
+}
+
+bool fnvreduceRoi_ExportSvg(Roi* r, const char* fname)
+{
+	FILE* f = fopen(fname, "w");
+	if (!f)
+		return false;
+	int width, height;
+	r->exportSize(width, height);
+	double x0, y0, x1, y1;
+	r->bounds(x0, y0, x1, y1);
+	PointF c = r->center();
+	static const char* const elements[RoiTypeCount] = { "rect", "ellipse", "line", "circle" };
+	fprintf(f, "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"%d\" height=\"%d\">\n<%s ", width, height, elements[r->type]);
+	if (r->type == RoiRect)
+		fprintf(f, "x=\"%g\" y=\"%g\" width=\"%g\" height=\"%g\"", x0, y0, x1 - x0, y1 - y0);
+	else if (r->type == RoiEllipse)
+		fprintf(f, "cx=\"%g\" cy=\"%g\" rx=\"%g\" ry=\"%g\"", c.x, c.y, (x1 - x0) / 2, (y1 - y0) / 2);
+	else if (r->type == RoiLine)
+		fprintf(f, "x1=\"%g\" y1=\"%g\" x2=\"%g\" y2=\"%g\"", r->g[0], r->g[1], r->g[2], r->g[3]);
+	else
+		fprintf(f, "cx=\"%g\" cy=\"%g\" r=\"1\"", c.x, c.y);
+	fprintf(f, " fill=\"none\" stroke=\"red\"><title>%s</title></%s>\n</svg>\n", xmlEscaped(r->name).c_str(), elements[r->type]);
+	return fclose(f) == 0;
+}
+
+bool fnvreduceRoi_ExportBitmask(Roi* r, const char* fname)
+{
+	FILE* f = fopen(fname, "w");
+	if (!f)
+		return false;
+	int width, height;
+	r->exportSize(width, height);
+	fprintf(f, "P1\n%d %d\n", width, height);
+	for (int y = 0; y < height; y++)
+		for (int x = 0; x < width; x++)
+			fprintf(f, "%d%c", r->holds(x, y) ? 1 : 0, x + 1 < width ? ' ' : '\n');
+	return fclose(f) == 0;
 }
 
 }
