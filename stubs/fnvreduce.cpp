@@ -142,13 +142,15 @@ struct Roi : Counted
 		return true;
 	}
 
-	// the size of an export: the last reduced frame, else the region's extent from the origin
-	void exportSize(int& width, int& height) const
+	// opens an export file, NULL when it cannot be written, and gives the export's size: the last
+	// reduced frame, else the region's extent from the origin
+	FILE* openExport(const char* fname, int& width, int& height) const
 	{
 		double x0, y0, x1, y1;
 		bounds(x0, y0, x1, y1);
 		width = frameWidth > 0 ? frameWidth : (int)std::max(0.0, ceil(x1));
 		height = frameWidth > 0 ? frameHeight : (int)std::max(0.0, ceil(y1));
+		return fopen(fname, "w");
 	}
 
 	// the statistics of one frame (row-major) over the region's pixels inside it
@@ -502,11 +504,10 @@ double fnvreduceRoi_length(Roi* r)
 
 bool fnvreduceRoi_ExportSvg(Roi* r, const char* fname)
 {
-	FILE* f = fopen(fname, "w");
+	int width, height;
+	FILE* f = r->openExport(fname, width, height);
 	if (!f)
 		return false;
-	int width, height;
-	r->exportSize(width, height);
 	double x0, y0, x1, y1;
 	r->bounds(x0, y0, x1, y1);
 	PointF c = r->center();
@@ -526,11 +527,10 @@ bool fnvreduceRoi_ExportSvg(Roi* r, const char* fname)
 
 bool fnvreduceRoi_ExportBitmask(Roi* r, const char* fname)
 {
-	FILE* f = fopen(fname, "w");
+	int width, height;
+	FILE* f = r->openExport(fname, width, height);
 	if (!f)
 		return false;
-	int width, height;
-	r->exportSize(width, height);
 	fprintf(f, "P1\n%d %d\n", width, height);
 	for (int y = 0; y < height; y++)
 		for (int x = 0; x < width; x++)
