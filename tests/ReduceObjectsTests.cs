@@ -39,7 +39,7 @@ namespace ralledex.tests
             IntPtr raw = ReduceObjects.fnvreduceReduceObjects_GetFrameInfo(objs.mPtr, 2, true);
             DateTime time = new DateTime(2026, 3, 4, 5, 6, 7);
             Host.fnvreduceFrameInfo_Set(raw, time, 42, 2);
-            Host.fnvreduceFrameInfo_AddEntry(raw, "Temperatur", "21,5", "°C", "double");
+            Host.fnvreduceFrameInfo_AddEntry(raw, "Temperatur Ø", "21,5 °", "°C", "double");
             Host.fnvreduceFrameInfo_AddEntry(raw, "gain", "1", "", "int");
             Host.fnvreduceFrameInfo_AddEntry(raw, "gain", "2", "", "int");
             FrameInfo.fnvreduceFrameInfo_Free(new HandleRef(null, raw));
@@ -50,13 +50,13 @@ namespace ralledex.tests
             Assert.Equal(42ul, info.frame);
             Assert.Equal(2, info.preset);
             Assert.Equal(2u, info.NumEntries);
-            FrameInfo.Entry entry = info.Get("Temperatur");
+            FrameInfo.Entry entry = info.Get("Temperatur Ø");
             Assert.True(entry.exists);
-            Assert.Equal(("Temperatur", "21,5", "°C", "double"), (entry.name, entry.value, entry.unit, entry.type));
+            Assert.Equal(("Temperatur Ø", "21,5 °", "°C", "double"), (entry.name, entry.value, entry.unit, entry.type));
             Assert.Equal("gain", info.GetNameAt(1));
             Assert.Equal("2", info.GetValue("gain"));
             Assert.Equal("2", info.GetValueAt(1));
-            Assert.Equal("°C", info.GetUnit("Temperatur"));
+            Assert.Equal("°C", info.GetUnit("Temperatur Ø"));
             Assert.Equal("", info.GetUnitAt(1));
             Assert.Equal("int", info.GetType("gain"));
             Assert.Equal("double", info.GetTypeAt(0));
