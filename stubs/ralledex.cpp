@@ -204,6 +204,7 @@ DirectoryListing* ralledexFileSystem_ListDirectory(const char* directory)
 		if (name[0] == '.')
 			e->attributes |= AttrHidden;
 		e->size = isDir ? 0 : (int64_t)st.st_size;
+		// an OLE Automation date: days since 1899-12-30, which is 25569 days before 1970-01-01
 		e->modifiedTime = (st.st_mtim.tv_sec + st.st_mtim.tv_nsec / 1e9) / 86400.0 + 25569.0;
 		char mode[16];
 		snprintf(mode, sizeof mode, "%o", (unsigned)(st.st_mode & 07777));

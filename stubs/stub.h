@@ -1,5 +1,5 @@
 // Shared by the native stand-ins (libralledex, libfnvreduce, libfnvfile): the pixel-type ids, the
-// reference count every handed-out object carries, the malloc string copies and the OLE dates.
+// reference count every handed-out object carries and the malloc string copies.
 #pragma once
 #include <atomic>
 #include <cstdint>
