@@ -131,11 +131,12 @@ struct Roi : Counted
 		}
 	}
 
-	// narrows [t0, t1] to where start + t * delta lies strictly between lo and lo + 1
+	// narrows [t0, t1] to where start + t * delta lies strictly between lo and lo + 1; a segment
+	// along one axis lies in the pixels holding its points, a grid line included
 	static bool clip(double start, double delta, double lo, double& t0, double& t1)
 	{
 		if (delta == 0)
-			return start > lo && start < lo + 1;
+			return start >= lo && start < lo + 1;
 		double ta = (lo - start) / delta, tb = (lo + 1 - start) / delta;
 		t0 = std::max(t0, std::min(ta, tb));
 		t1 = std::min(t1, std::max(ta, tb));
@@ -454,6 +455,8 @@ bool fnvreduceRoiList_Load(RoiList* list, const char* fname)
 			return false;
 		loaded.rois.push_back(r);
 	}
+	if (in.bad())
+		return false;
 	std::swap(list->rois, loaded.rois);
 	return true;
 }

@@ -93,6 +93,7 @@ namespace ralledex.tests
 
             Assert.False(list.Load(file));
             Assert.False(list.Load(TempPath("missing.txt")));
+            Assert.False(list.Load(Path.GetDirectoryName(file)));
             Assert.Equal(1u, list.Length);
             Assert.Equal(RoiType.Cursor, list[0].Type);
         }
@@ -151,10 +152,12 @@ namespace ralledex.tests
             RoiList list = new RoiList();
             Roi line = list.AddLine(At(0.5, 0.5), At(3.5, 3.5));
             Roi cursor = list.AddCursor(At(4.9, 2.1));
+            Roi gridLine = list.AddLine(At(0, 2), At(5, 2));
 
             ReduceOverFrame(list);
 
             Assert.Equal((4u, 42.0), (line.NumPixels, line.Sum));
+            Assert.Equal((6u, 87.0), (gridLine.NumPixels, gridLine.Sum));
             Assert.Equal((1u, 16.0, 16.0), (cursor.NumPixels, cursor.CenterValue, cursor.Mean));
         }
 
