@@ -241,8 +241,8 @@ namespace ralledex.reduce
             mPtr       = new HandleRef(this, ptr);
             // There are always eight slots, whatever NumPresets reports. A slot may describe an
             // unused preset, so check its Available flag before trusting its other values.
-            PresetInfo = new SourceInfo.PSInfo[8];
-            for (int t = 0; t < 8; t++)
+            PresetInfo = new SourceInfo.PSInfo[(int)Preset.Count];
+            for (int t = 0; t < (int)Preset.Count; t++)
             {
                 // Each wrapper keeps only its index and a reference to this parent. It owns no
                 // native memory and reads through the parent's current handle.
