@@ -94,8 +94,7 @@ namespace ralledex
 		/// </summary>
 		private static void TypedBufferFree(IntPtr data, IntPtr obj)
 		{
-			GCHandle pinned = GCHandle.FromIntPtr(obj);
-			pinned.Free();
+			GCHandle.FromIntPtr(obj).Free();
 		}
 
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
