@@ -394,7 +394,7 @@ bool fnvreduceSourceInfo_Set(SourceInfo* si, const char* name, uint8_t slot, con
 {
 	std::string field = fromC(name);
 #define SET_SOURCE_FIELD(type, name, initial) if (field == #name) return assign(value, si->name);
-#define SET_PRESET_FIELD(type, name, initial) if (field == "preset" #name) return slot < 8 && assign(value, si->presets[slot].name);
+#define SET_PRESET_FIELD(type, name, initial) if (field == "preset" #name) return slot < std::size(si->presets) && assign(value, si->presets[slot].name);
 	SOURCE_FIELDS(SET_SOURCE_FIELD)
 	PRESET_FIELDS(SET_PRESET_FIELD)
 	return false;
